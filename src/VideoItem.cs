@@ -144,6 +144,8 @@ namespace IXVEVO.Vision.HW.Devices.Video
             CurrentController.LogEventSender.Notify += new LoggerEventHandler(OnNotify);
             CurrentController.LogEventSender.Error += new LoggerEventHandler(OnError);
             CurrentController.LogEventSender.Warning += new LoggerEventHandler(OnWarning);
+            // CheckVideoConfiguration raises its notification on the item's own sender.
+            logEventSndr.Notify += new LoggerEventHandler(OnNotify);
             DeviceProperties = new ItemProperties();
 
             // Resets the cached indexes to -1 so no slot from an earlier fill is reused.
@@ -824,8 +826,8 @@ namespace IXVEVO.Vision.HW.Devices.Video
                 MessageID =  "Solution: Monitor Configuration Check",
                 DUID = this.DUID
             };
-        // The notification goes through this item's own sender, not the controller's, using the
-        // existing ResultItem's component.
+        // The notification goes through this item's own sender, which MakeNew hands on to the
+        // item's listeners, using the existing ResultItem's component.
         this.logEventSndr.OnNotify(new LoggerEventArgs(new LogItem(LogSeverity.Information, 222,myMessage.MessageID,this.ResultItem.Component, myMessage, typeof(Models.DNA.MessageNotify),0)));
 
         return Acompany;        
@@ -912,6 +914,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
                     {
                         resultItem.Component = "set_IsMonitor";
                         inComingObj.IsMonitor = (bool)inComingData;
+                        resultItem.Data = inComingObj.IsMonitor;
                         resultItem.DataType = typeof(bool);
                         if (resultItem.Data == null) { resultItem.Severity = LogSeverity.Error; errNum = 910000; }
                         break;
@@ -929,9 +932,8 @@ namespace IXVEVO.Vision.HW.Devices.Video
                         resultItem.Component = "Initialize";
                         resultItem.DataType = typeof(bool);
                         inComingObj.Initialize();
-                        // Marks an error when DeviceID is not empty, which is the same test used
-                        // by Clear.
-                        if (inComingObj.DeviceID != string.Empty) { resultItem.Severity = LogSeverity.Error; errNum = 910000; }
+                        // Marks an error when DeviceID is empty, as ParseAndFillFromCIMData does.
+                        if (inComingObj.DeviceID == string.Empty) { resultItem.Severity = LogSeverity.Error; errNum = 910000; }
                         break;
                     }
                 case "GetMonitorConnections":
