@@ -45,10 +45,14 @@ namespace IXVEVO.Vision.HW.Cntrl.Video
         /// </summary>
         public string GetDisplayDeviceName(string driverKey)
         {
+            if (string.IsNullOrEmpty(driverKey))
+            {
+                return string.Empty;
+            }
             foreach (DISPLAY_DEVICE adapter in Adapters())
             {
                 var monitor = new DISPLAY_DEVICE { cb = Marshal.SizeOf(typeof(DISPLAY_DEVICE)) };
-                for (uint i = 0; !string.IsNullOrEmpty(driverKey) && NativeMethods.EnumDisplayDevices(adapter.DeviceName, i, ref monitor, 0); i++)
+                for (uint i = 0; NativeMethods.EnumDisplayDevices(adapter.DeviceName, i, ref monitor, 0); i++)
                 {
                     if (monitor.DeviceKey.EndsWith(driverKey, StringComparison.OrdinalIgnoreCase))
                     {
