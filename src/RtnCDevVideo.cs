@@ -1,5 +1,3 @@
-using System;
-
 namespace IXVEVO.Vision.HW.Devices.Video
 {
     /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Dynamic;
 using System.Management;
-using System.Security.Cryptography.X509Certificates;
 
 namespace IXVEVO.Vision.HW.Devices.Video
 {
