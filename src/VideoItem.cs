@@ -252,7 +252,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
         /// <summary>
         /// Get the Monitor Rect as a class.
         /// </summary>
-        public Cntrl.Video.RECT MonitorRectAsType
+        public RECT MonitorRectAsType
         {
             get
             {
@@ -495,7 +495,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
             {
                 // Reset each pass so a name that matches no case is logged but not added.
                 IsValidProp = false;
-                switch (myProps[i].Name.ToString())
+                switch (myProps[i].Name)
                 {
 
                     case "ManufacturerName":
@@ -677,10 +677,9 @@ namespace IXVEVO.Vision.HW.Devices.Video
         {
             LogOut.Dbg3(RtnCDevVideo.Code + 800000, "Entered ParseAndFillFromCIMData()");
 
-            ItemProperties myProperties = new ItemProperties(inComing);
             // The management object is turned into an ItemProperties bag and takes the same path
             // as the overload below.
-            ParseAndFillFromCIMData(myProperties);
+            ParseAndFillFromCIMData(new ItemProperties(inComing));
 
 
         }
@@ -738,8 +737,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
             // key is what maps to the Windows display name.
             if (!base.PropertyExists("Driver"))
             {
-                PropertyItem curProp = new PropertyItem("Driver", (string)(GetDeviceInstanceIDPathRegistryValue("Driver")));
-                base.DeviceProperties.UpdateOrAdd(curProp);
+                base.DeviceProperties.UpdateOrAdd(new PropertyItem("Driver", (string)GetDeviceInstanceIDPathRegistryValue("Driver")));
             }
             LogOut.Dbg2(RtnCDevVideo.Code + 800008, string.Format("DriverKey:{0}", base.DeviceProperties.GetValueByName("Driver")));
             DeviceName = CurrentController.GetDisplayDeviceName(base.DeviceProperties.GetValueByName("Driver"));
@@ -815,8 +813,6 @@ namespace IXVEVO.Vision.HW.Devices.Video
         {
             LogOut.Dbg3(RtnCDevVideo.Code + 800000, "Entering CheckVideoConfiguration()");
         
-        // Stays false; the method only raises a notification and never sets it.
-        bool Acompany = false;
         // Fire the Event.
          Dna.MessageNotify myMessage = new Dna.MessageNotify()
             {
@@ -828,7 +824,8 @@ namespace IXVEVO.Vision.HW.Devices.Video
         // item's listeners, using the existing ResultItem's component.
         this.logEventSndr.OnNotify(new LoggerEventArgs(new LogItem(LogSeverity.Information, 222,myMessage.MessageID,this.ResultItem.Component, myMessage, typeof(Models.DNA.MessageNotify),0)));
 
-        return Acompany;        
+        // The method only raises a notification, so its result is always false.
+        return false;
         }  //method end
         #endregion
     }
@@ -875,7 +872,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
                         resultItem.Component = "get_ResolutionCollection";
                         resultItem.Data = inComingObj.ResolutionCollection;
                         resultItem.DataType = typeof(IList<string>);
-                        if ((IList<string>)resultItem.Data == null || ((IList<string>)resultItem.Data).Count == 0) { resultItem.Severity = LogSeverity.Error; errNum = 910000; }
+                        if (resultItem.Data == null || ((IList<string>)resultItem.Data).Count == 0) { resultItem.Severity = LogSeverity.Error; errNum = 910000; }
                         break;
                     }
                 case "set_ResolutionCollection":
