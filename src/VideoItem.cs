@@ -63,7 +63,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
         }
 
         /// <summary>
-        /// Constructor for for IDeviceDevice implementation.
+        /// Constructor for an IDeviceItem implementation.
         /// </summary>
         public VideoItem(IDeviceItem inComing)
         {
@@ -220,7 +220,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
         }
 
         /// <summary>
-        /// Get our current Screen resolution from either WIM or Windows.
+        /// Get our current Screen resolution from either WMI or Windows.
         /// </summary>
         public string CurrentResolution
         {
@@ -235,7 +235,7 @@ namespace IXVEVO.Vision.HW.Devices.Video
         }
 
         /// <summary>
-        /// Get the monitor rect from either WIM or Windows.
+        /// Get the monitor rect from either WMI or Windows.
         /// </summary>
         public string[] MonitorRect
         {
